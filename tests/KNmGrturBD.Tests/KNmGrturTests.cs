@@ -38,9 +38,9 @@ namespace KNmGrturBD.Tests
             g_host = KNmGrturServicio.AbrirHost(Puerto);
         }
 
-        object Registros(string pProveedor, int pCantidad, string pComando, out int pRecsOut)
+        object Registros(string pProveedor, int pCantidad, string pComando, object pParams, out int pRecsOut)
         {
-            object xParams = DBNull.Value;
+            object xParams = pParams;
             object xOwnerData = null;
             object xFilas = g_servidor.AS_GetRecords(pProveedor, pCantidad, out pRecsOut, 0, pComando, ref xParams, ref xOwnerData);
             Assert.Equal("", xParams);
@@ -83,9 +83,9 @@ namespace KNmGrturBD.Tests
             Assert.Contains("LECTURA", ((string)g_servidor.AS_GetProviderNames()).Split('\n'));
 
             int xRecsOut;
-            Assert.Equal("1\tAna", Registros("LECTURA", 1, "", out xRecsOut));
+            Assert.Equal("1\tAna", Registros("LECTURA", 1, "", DBNull.Value, out xRecsOut));
             Assert.Equal(1, xRecsOut);
-            Assert.Equal("Luis", Registros("LECTURA", -1, "SELECT NOMBRE FROM LECTURA WHERE CODIGO = 2", out xRecsOut));
+            Assert.Equal("Luis", Registros("LECTURA", -1, "SELECT NOMBRE FROM LECTURA WHERE CODIGO = 2", new object[] { "x" }, out xRecsOut));
 
             object xOwnerData = null;
             Assert.Equal("CODIGO\tNOMBRE", g_servidor.AS_GetParams("LECTURA", ref xOwnerData));
@@ -105,7 +105,7 @@ namespace KNmGrturBD.Tests
 
             Ejecutar("DELETE FROM ESCRITURA WHERE CODIGO = '1'");
             int xRecsOut;
-            Assert.Equal("2\tLuis", Registros("ESCRITURA", -1, "", out xRecsOut));
+            Assert.Equal("2\tLuis", Registros("ESCRITURA", -1, "", DBNull.Value, out xRecsOut));
         }
 
         [Fact]
@@ -113,7 +113,7 @@ namespace KNmGrturBD.Tests
         {
             Conectar();
             COMException xError = Assert.Throws<COMException>(() => Ejecutar("DELETE FROM NINGUNA"));
-            Assert.Contains("no such table: NINGUNA", xError.Message);
+            Assert.Equal("SQLite error\nno such table: NINGUNA", xError.Message);
         }
 
         [Fact]
@@ -182,7 +182,7 @@ namespace KNmGrturBD.Tests
             Assert.Equal(new object[] { "1" }, EjecutarSQL("SELECT 1"));
             ReiniciarHost();
             int xRecsOut;
-            Assert.Equal("2", Registros("", -1, "SELECT 2", out xRecsOut));
+            Assert.Equal("2", Registros("", -1, "SELECT 2", DBNull.Value, out xRecsOut));
 
             object xDatos;
             string xError;
