@@ -35,7 +35,7 @@ namespace KNmGrturServer
                 Consultar("CREATE TABLE SALIDAS (PROGRAMA, FECHA)");
             }
             ServiceHost xHost = new ServiceHost(typeof(KNmGrturServicio));
-            xHost.AddServiceEndpoint(typeof(IKNmGrturWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/IKNmGrturWCF");
+            xHost.AddServiceEndpoint(typeof(IKNmGrturWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pPuerto + "/IKNmGrturWCF");
             xHost.Open();
             return xHost;
         }

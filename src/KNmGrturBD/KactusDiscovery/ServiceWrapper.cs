@@ -8,7 +8,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
-            NetTcpBinding xBinding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding xBinding = new NetTcpBinding(SecurityMode.Transport);
             EndpointAddress xDireccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(xBinding, xDireccion).CreateChannel();
         }
