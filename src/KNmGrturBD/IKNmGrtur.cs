@@ -7,7 +7,7 @@ namespace KNmGrturBD
     [Guid("F71D1039-598C-48C0-81A8-8D587DBA0B1B")]
     public interface IKNmGrtur
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pServidor, string pPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -19,8 +19,8 @@ namespace KNmGrturBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         #region Metodos Apps.Server
         public Object AS_ApplyUpdates(System.String ProviderName,
@@ -262,18 +262,18 @@ namespace KNmGrturBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pServidor, string pPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKNmGrturWCF> wrapper = new ServiceWrapper<IKNmGrturWCF>(valueA, valueB);
+            g_servidor = pServidor;
+            g_puerto = pPuerto;
+            ServiceWrapper<IKNmGrturWCF> wrapper = new ServiceWrapper<IKNmGrturWCF>(pServidor, pPuerto);
             com = wrapper.Channel;
         }
 

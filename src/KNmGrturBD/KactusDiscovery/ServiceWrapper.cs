@@ -6,10 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pServidor, string pPuerto)
         {
             NetTcpBinding xBinding = new NetTcpBinding(SecurityMode.Transport);
-            EndpointAddress xDireccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress xDireccion = new EndpointAddress("net.tcp://" + pServidor + ":" + pPuerto + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(xBinding, xDireccion).CreateChannel();
         }
     }
