@@ -85,9 +85,9 @@ namespace KNmGrturBD
 
             try
             {
-                object o = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                object xRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 Params = "";
-                return o;
+                return xRet;
             }
             catch (FaultException E)
             {
@@ -96,16 +96,16 @@ namespace KNmGrturBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object oo = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                object xRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 Params = "";
-                return oo;
+                return xRet;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object ooo = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
+                object xRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref xParams, ref OwnerData);
                 Params = "";
-                return ooo;
+                return xRet;
             }
             catch (Exception E)
             {
@@ -324,9 +324,9 @@ namespace KNmGrturBD
             }
             try
             {
-                Object[] pDataOU1T;
-                int xRetorno = com.Generic(xParams, out pDataOU1T);
-                pDataOUT = pDataOU1T;
+                Object[] xDataOUT;
+                int xRetorno = com.Generic(xParams, out xDataOUT);
+                pDataOUT = xDataOUT;
                 return xRetorno;
             }
             catch (FaultException E)
@@ -400,9 +400,9 @@ namespace KNmGrturBD
             try
             {
                 Object[] xArrayPrograms = (Object[])pArrPrograma;
-                Object[] pDataOU1T;
-                com.BuscarPathProgramaArreglo(xArrayPrograms, pStParams, pStTipUsua, pStCodUsua, out pDataOU1T);
-                pDataOUT = pDataOU1T;
+                Object[] xDataOUT;
+                com.BuscarPathProgramaArreglo(xArrayPrograms, pStParams, pStTipUsua, pStCodUsua, out xDataOUT);
+                pDataOUT = xDataOUT;
             }
             catch (FaultException E)
             {
