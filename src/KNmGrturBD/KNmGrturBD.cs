@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Configuration;
 using KactusDiscovery;
 using KNmGrturBD.ServiceReference;
 using Midas;
@@ -427,8 +426,7 @@ namespace KNmGrturBD
             try
             {
                 Object[] xListaParams = (Object[])pDataIN;
-                int xRetorno = com.GenerarRMT(xListaParams);
-                return xRetorno;
+                return com.GenerarRMT(xListaParams);
             }
             catch (FaultException E)
             {
